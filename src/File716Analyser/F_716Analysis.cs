@@ -163,13 +163,14 @@ namespace File716Analyser
 
                 //把解释成果文件中的数据填入myTable表中
                 int rowNumber;
-                rowNumber = Convert.ToInt32((FileEndDepth - FileStartDepth) / FileStepDepth / FileStepNumber);
+                rowNumber = Convert.ToInt32(Math.Ceiling(((FileEndDepth - FileStartDepth) / FileStepDepth + 1) / FileStepNumber));
                 for (int r = 0; r < rowNumber; r++) //行主要是一个交错存储的深度点
                 {
                     for (int s = 0; s < Convert.ToInt32(FileStepNumber); s++) //采样点数
                     {
                         float depth;
-                        depth = Convert.ToSingle(startDepth + FileStepDepth * FileStepNumber * r + FileStepDepth * s);
+                        depth = Convert.ToSingle(FileStartDepth + FileStepDepth * FileStepNumber * r + FileStepDepth * s);
+                        if (depth < Convert.ToSingle(startDepth)) continue; //跳过起始深度以上的采样点
                         if (depth <= endDepth)
                         {
                             DataRow newDataRow = myTable.NewRow();
