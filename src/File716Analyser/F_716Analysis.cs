@@ -123,7 +123,7 @@ namespace File716Analyser
             }
             catch (Exception e) //捕获异常的代码块
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
                 return null;
             }
         }
@@ -192,7 +192,7 @@ namespace File716Analyser
             }
             catch (Exception e) //捕获异常的代码块
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
                 return null;
             }
         }
@@ -230,7 +230,6 @@ namespace File716Analyser
                     for (int i = 0; i < CurveCount; i++)
                     {
                         int address = 0;
-                        string t = "";
                         if (i < 20)
                         {
                             address = 168 + i * 4; //曲线名
@@ -239,22 +238,21 @@ namespace File716Analyser
                         {
                             address = 276 + (i - 20) * 4; //曲线名
                         }
-                        t = StrOut(FS, address, 4);  //曲线名
-                        s[i] = t;  //把曲线名行信息分别存储到各解析的数组中
+                        s[i] = StrOut(FS, address, 4);  //把曲线名行信息分别存储到各解析的数组中
                     }
                     CurveName = s;
 
                     //获取起始、结束、采样间隔等信息
-                    FileStartDepth = Convert.ToDouble(FloatOut(FS, 248));  //起始深度信息
-                    FileEndDepth = Convert.ToDouble(FloatOut(FS, 252));  //结束深度信息
-                    FileStepDepth = Convert.ToDouble(FloatOut(FS, 256));  //采样间隔信息
-                    FileStepNumber = Convert.ToDouble(FloatOut(FS, 264));  //点数信息
+                    FileStartDepth = FloatOut(FS, 248);  //起始深度信息
+                    FileEndDepth = FloatOut(FS, 252);  //结束深度信息
+                    FileStepDepth = FloatOut(FS, 256);  //采样间隔信息
+                    FileStepNumber = FloatOut(FS, 264);  //点数信息
 
                     FS.Close();
                 }
                 catch (Exception e) //捕获异常的代码块
                 {
-                    MessageBox.Show(e.Message.ToString());
+                    MessageBox.Show(e.Message);
                 }
             }
         }
@@ -279,7 +277,6 @@ namespace File716Analyser
                 byte[] buffer = new byte[FCount];
                 FS.Seek(FSeek, SeekOrigin.Begin);
                 FS.Read(buffer, 0, FCount);
-                buffer.Initialize();  //初始化
                 s = System.Text.Encoding.Default.GetString(buffer);  //获取字符串
                 s = s.Trim('\0');
                 s = s.Trim();
@@ -287,7 +284,7 @@ namespace File716Analyser
             }
             catch (Exception e) //捕获异常的代码块
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
                 return "";
             }
         }
@@ -301,7 +298,6 @@ namespace File716Analyser
             }
             try
             {
-                int s = 0;
                 byte[] buffer = new byte[2];
                 FS.Seek(FSeek, SeekOrigin.Begin);
                 FS.Read(buffer, 0, 2);
@@ -314,12 +310,11 @@ namespace File716Analyser
 
                 buffer[1] = t;
 
-                s = BitConverter.ToInt16(buffer, 0);
-                return s;
+                return BitConverter.ToInt16(buffer, 0);
             }
             catch (Exception e) //捕获异常的代码块
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
                 return 0;
             }
         }
@@ -333,7 +328,6 @@ namespace File716Analyser
             }
             try
             {
-                float s = 0f;
                 byte[] buffer = new byte[4];
                 FS.Seek(FSeek, SeekOrigin.Begin);
                 FS.Read(buffer, 0, 4);
@@ -348,12 +342,11 @@ namespace File716Analyser
                 buffer[2] = t;
 
 
-                s = BitConverter.ToSingle(buffer, 0);
-                return s;
+                return BitConverter.ToSingle(buffer, 0);
             }
             catch (Exception e) //捕获异常的代码块
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
                 return 0f;
             }
         }

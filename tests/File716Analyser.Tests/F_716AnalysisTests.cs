@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using File716Analyser;
 using JTQXPublic;
 using Xunit;
 
